@@ -1,0 +1,9 @@
+using Mvx2Net;
+
+namespace Mvx2BasicIO
+{
+    static class Constants
+    {
+        public  const string INTEROP_DLL = "Mvx2BasicIO";
+    }
+}

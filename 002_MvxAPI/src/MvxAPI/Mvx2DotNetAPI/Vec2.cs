@@ -1,0 +1,12 @@
+using System.Runtime.InteropServices;
+
+namespace Mvx2API
+{
+  [StructLayout(LayoutKind.Sequential, Pack = 1)]
+  public struct Vec2
+  {
+    public float x;
+    public float y;
+  }
+
+}
