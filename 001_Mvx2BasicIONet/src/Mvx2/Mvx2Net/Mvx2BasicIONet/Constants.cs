@@ -1,4 +1,3 @@
-using Mvx2Net;
 
 namespace Mvx2BasicIO
 {

@@ -1,7 +1,5 @@
 using System;
 using Mvx2API;
-using Mvx2Net;
-using Mvx2NativeHolder;
 
 namespace Mvx2BasicIO
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Mvx2API;
-using Mvx2Net;
-using Mvx2NativeHolder;
 
 namespace Mvx2BasicIO
 {
