@@ -177,7 +177,7 @@ namespace Mvx2API
         private static extern bool Mvx2_MeshData_CopyVerticesRaw(nint nativeObject, nint targetVertices);
 
         [DllImport("Mvx2")]
-        private static extern bool Mvx2_MeshData_CopyVerticesVec3(nint nativeObject, Vec3[] targetVertices);
+        private static extern bool Mvx2_MeshData_CopyVerticesVec3(nint nativeObject, [Out] Vec3[] targetVertices);
 
         [DllImport("Mvx2")]
         private static extern uint Mvx2_MeshData_GetNumNormals(nint nativeObject);
@@ -192,7 +192,7 @@ namespace Mvx2API
         private static extern bool Mvx2_MeshData_CopyNormalsRaw(nint nativeObject, nint targetNormals);
 
         [DllImport("Mvx2")]
-        private static extern bool Mvx2_MeshData_CopyNormalsVec3(nint nativeObject, Vec3[] targetNormals);
+        private static extern bool Mvx2_MeshData_CopyNormalsVec3(nint nativeObject, [Out] Vec3[] targetNormals);
 
         [DllImport("Mvx2")]
         private static extern uint Mvx2_MeshData_GetNumColors(nint nativeObject);
@@ -207,7 +207,7 @@ namespace Mvx2API
         private static extern bool Mvx2_MeshData_CopyColorsRGBRaw(nint nativeObject, nint targetColors);
 
         [DllImport("Mvx2")]
-        private static extern bool Mvx2_MeshData_CopyColorsColRGBA(nint nativeObject, Col[] targetColors);
+        private static extern bool Mvx2_MeshData_CopyColorsColRGBA(nint nativeObject, [Out] Col[] targetColors);
 
         [DllImport("Mvx2")]
         private static extern bool Mvx2_MeshData_CopyColorsRGBARaw(nint nativeObject, nint targetColors);
@@ -225,7 +225,7 @@ namespace Mvx2API
         private static extern bool Mvx2_MeshData_CopyUVsRaw(nint nativeObject, nint targetUVs);
 
         [DllImport("Mvx2")]
-        private static extern bool Mvx2_MeshData_CopyUVsVec2(nint nativeObject, Vec2[] targetUVs);
+        private static extern bool Mvx2_MeshData_CopyUVsVec2(nint nativeObject, [Out] Vec2[] targetUVs);
 
         [DllImport("Mvx2")]
         private static extern uint Mvx2_MeshData_GetNumIndices(nint nativeObject);

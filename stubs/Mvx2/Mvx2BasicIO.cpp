@@ -1,0 +1,237 @@
+// Stand-in for the Mvx2BasicIO native runtime (libMvx2BasicIO), which can't be had here: MVX file reading,
+// writing and inspection in the stand-in's own plain-text MVX format.
+#include <fstream>
+#include <sstream>
+#include "Mvx2.h"
+
+template <class T> static T* as(void* handle) { return dynamic_cast<T*>(static_cast<Obj*>(handle)); }
+
+// ### The stand-in's MVX format ###
+// MVX2 <fps>
+// frame
+// <LAYER> [purpose <guid>] <value> ...
+
+static bool parseGuid(const std::string& s, Guid& g) {
+    static const char* pattern = "xxxxxxxx-xxxx-xxxx-xxxx-xxxxxxxxxxxx";
+    if (s.size() != 36) return false;
+    std::string hex;
+    for (size_t i = 0; i < s.size(); i++) {
+        if (pattern[i] == '-' ? s[i] != '-' : !isxdigit((unsigned char)s[i])) return false;
+        if (s[i] != '-') hex += s[i];
+    }
+    for (int i = 0; i < 16; i++) g.b[i] = std::stoi(hex.substr(2 * i, 2), nullptr, 16);
+    return true;
+}
+
+static std::string guidText(const Guid& g) {
+    char text[37], *p = text;
+    for (int i = 0; i < 16; i++) p += sprintf(p, (i == 4 || i == 6 || i == 8 || i == 10) ? "-%02x" : "%02x", g.b[i]);
+    return text;
+}
+
+static bool parseValue(int kind, const std::string& token, std::vector<uint8_t>& data) {
+    const char* s = token.c_str();
+    char* end;
+    if (floatLayer(kind)) {
+        float v = strtof(s, &end);
+        if (*end) return false;
+        data.insert(data.end(), (uint8_t*)&v, (uint8_t*)&v + sizeof v);
+        return true;
+    }
+    unsigned long v = strtoul(s, &end, 10);
+    if (!isdigit((unsigned char)s[0]) || *end) return false;
+    if (kind != VERTEX_INDICES) {
+        data.push_back(v);
+        return v <= 255;
+    }
+    uint32_t index = v;
+    data.insert(data.end(), (uint8_t*)&index, (uint8_t*)&index + sizeof index);
+    return v <= UINT32_MAX;
+}
+
+static bool parseMvx(std::istream& in, std::vector<Ref<Frame>>& frames, float& fps) {
+    std::string line, word, end;
+    if (!std::getline(in, line)) return false;
+    std::istringstream header(line);
+    if (!(header >> word >> fps) || word != "MVX2" || header >> end) return false;
+    Frame* frame = nullptr;
+    while (std::getline(in, line)) {
+        std::istringstream words(line);
+        std::vector<std::string> tokens;
+        while (words >> word) tokens.push_back(word);
+        if (tokens.empty()) continue;
+        if (tokens[0] == "frame" && tokens.size() == 1) {
+            frames.emplace_back(frame = new Frame, false);
+            continue;
+        }
+        int kind = -1;
+        for (int k = 0; k < LAYER_KINDS; k++) if (tokens[0] == layerNames[k]) kind = k;
+        if (!frame || kind < 0) return false;
+        Layer layer{kind};
+        size_t t = 1;
+        if (tokens.size() > 2 && tokens[1] == "purpose") {
+            if (!parseGuid(tokens[2], layer.purpose)) return false;
+            t = 3;
+        }
+        for (; t < tokens.size(); t++) if (!parseValue(kind, tokens[t], layer.data)) return false;
+        frame->layers.push_back(layer);
+    }
+    return true;
+}
+
+static bool readMvxFile(const std::string& path, std::vector<Ref<Frame>>& frames, float& fps) {
+    std::ifstream in(path);
+    if (in && parseMvx(in, frames, fps)) return true;
+    frames.clear();
+    mvxLog("not a valid MVX file: " + path);
+    return false;
+}
+
+static std::string frameText(const Frame& f) {
+    std::ostringstream out;
+    out << "frame\n";
+    char value[32];
+    for (auto& l : f.layers) {
+        out << layerNames[l.kind];
+        if (!l.purpose.nil()) out << " purpose " << guidText(l.purpose);
+        for (size_t i = 0; i < l.data.size(); i += floatLayer(l.kind) || l.kind == VERTEX_INDICES ? 4 : 1) {
+            float f;
+            uint32_t u;
+            if (floatLayer(l.kind)) snprintf(value, sizeof value, "%.9g", (memcpy(&f, &l.data[i], 4), f));
+            else if (l.kind == VERTEX_INDICES) snprintf(value, sizeof value, "%u", (memcpy(&u, &l.data[i], 4), u));
+            else snprintf(value, sizeof value, "%u", l.data[i]);
+            out << ' ' << value;
+        }
+        out << '\n';
+    }
+    return out.str();
+}
+
+// ### File reader ###
+
+struct FileReaderNode : Source {
+    std::string path;
+    bool open() override {
+        frames.clear();
+        return readMvxFile(path, frames, fps);
+    }
+};
+
+EXPORT void* Mvx2BasicIO_Mvx2FileReaderGraphNode_Create(const char* path) {
+    FileReaderNode* n = new FileReaderNode;
+    n->path = str(path);
+    return n;
+}
+
+EXPORT void Mvx2BasicIO_Mvx2FileReaderGraphNode_SetFilePath(void* h, const char* path) {
+    if (FileReaderNode* n = as<FileReaderNode>(h)) n->path = str(path);
+}
+
+// ### File writer ###
+
+// While recording, appends each frame to its file; a new path starts a new file.
+struct FileWriterNode : Node {
+    std::mutex m;
+    std::string path;
+    bool recording;
+    std::ofstream out;
+    void write(const Frame& f, float fps) {
+        if (!out.is_open()) {
+            out.open(path, std::ios::trunc);
+            out << "MVX2 " << fps << '\n';
+        }
+        out << frameText(f) << std::flush;
+    }
+    void setPath(const char* p) {
+        std::lock_guard<std::mutex> l(m);
+        out.close();
+        path = str(p);
+    }
+    Ref<Frame> process(Ref<Frame> f) override {
+        std::lock_guard<std::mutex> l(m);
+        if (recording) write(*f, graph->source()->fps);
+        return f;
+    }
+};
+
+EXPORT void* Mvx2BasicIO_Mvx2FileWriterGraphNode_Create(const char* path, int enableRecording) {
+    FileWriterNode* n = new FileWriterNode;
+    n->path = str(path);
+    n->recording = enableRecording;
+    return n;
+}
+
+EXPORT void Mvx2BasicIO_Mvx2FileWriterGraphNode_EnableRecording(void* h, int enable) {
+    if (FileWriterNode* n = as<FileWriterNode>(h)) {
+        std::lock_guard<std::mutex> l(n->m);
+        n->recording = enable;
+    }
+}
+
+EXPORT void Mvx2BasicIO_Mvx2FileWriterGraphNode_SetFilePath(void* h, const char* path) {
+    if (FileWriterNode* n = as<FileWriterNode>(h)) n->setPath(path);
+}
+
+// ### File info ###
+
+struct FileInfo : Obj {
+    bool valid;
+    float fps = 0;
+    std::vector<Ref<Frame>> frames;
+    bool has(int kind) { return !frames.empty() && frames[0]->find(kind); }
+};
+
+EXPORT void* Mvx2BasicIO_Mvx2FileBasicDataInfo_Create(const char* path) {
+    FileInfo* info = new FileInfo;
+    info->valid = readMvxFile(str(path), info->frames, info->fps);
+    return info;
+}
+
+EXPORT void Mvx2BasicIO_Mvx2FileBasicDataInfo_Delete(void* h) { unref(as<FileInfo>(h)); }
+
+#define INFO(Name, expression) \
+    EXPORT auto Mvx2BasicIO_Mvx2FileBasicDataInfo_##Name(void* h) { FileInfo* i = as<FileInfo>(h); return i ? expression : 0; }
+INFO(IsValid, (int)i->valid)
+INFO(IsSingleFrame, (int)(i->frames.size() == 1))
+INFO(GetNumFrames, (uint32_t)i->frames.size())
+INFO(GetFPS, i->fps)
+INFO(HasDepthMap, (int)i->has(DEPTHMAP_TEXTURE))
+INFO(HasIRTexture, (int)i->has(IR_TEXTURE))
+INFO(HasColorTexture, (int)(i->has(RGB_TEXTURE) || i->has(NVX_TEXTURE) || i->has(DXT5YCOCG_TEXTURE) || i->has(DXT1_TEXTURE) ||
+                            i->has(ETC2_TEXTURE) || i->has(ASTC_TEXTURE)))
+INFO(HasVertices, (int)i->has(VERTEX_POSITIONS))
+INFO(HasNormals, (int)i->has(VERTEX_NORMALS))
+INFO(HasColors, (int)i->has(VERTEX_COLORS))
+INFO(HasUVs, (int)i->has(VERTEX_UVS))
+INFO(HasIndices, (int)i->has(VERTEX_INDICES))
+INFO(HasAudio, (int)i->has(AUDIO))
+INFO(CanRenderThumbnail, (int)i->has(VERTEX_POSITIONS))
+
+EXPORT void* Mvx2BasicIO_Mvx2FileBasicDataInfo_GetFirstFrame(void* h) {
+    FileInfo* i = as<FileInfo>(h);
+    return i && !i->frames.empty() ? i->frames[0].give() : nullptr;
+}
+
+// Plots each vertex of the first frame in its colour (white without colours) on a cleared RGBA buffer,
+// x and y scaled to the bounding box, y up.
+EXPORT void Mvx2BasicIO_Mvx2FileBasicDataInfo_RenderThumbnail(void* h, uint8_t* rgba, int32_t width, int32_t height) {
+    FileInfo* i = as<FileInfo>(h);
+    if (!i || !i->has(VERTEX_POSITIONS) || !rgba || width <= 0 || height <= 0) return;
+    memset(rgba, 0, (size_t)width * height * 4);
+    std::vector<float> v = values<float>(*i->frames[0], VERTEX_POSITIONS);
+    std::vector<uint8_t> colors = values<uint8_t>(*i->frames[0], VERTEX_COLORS);
+    float box[4] = {v[0], v[1], v[0], v[1]};
+    for (size_t k = 0; k + 2 < v.size(); k += 3)
+        for (int a = 0; a < 2; a++) {
+            box[a] = std::min(box[a], v[k + a]);
+            box[a + 2] = std::max(box[a + 2], v[k + a]);
+        }
+    for (size_t k = 0; k + 2 < v.size(); k += 3) {
+        float sx = box[2] > box[0] ? (v[k] - box[0]) / (box[2] - box[0]) : 0;
+        float sy = box[3] > box[1] ? (box[3] - v[k + 1]) / (box[3] - box[1]) : 0;
+        uint8_t* pixel = rgba + 4 * ((size_t)(sy * (height - 1) + 0.5f) * width + (size_t)(sx * (width - 1) + 0.5f));
+        const uint8_t white[3] = {255, 255, 255};
+        memcpy(pixel, colors.size() >= k + 3 ? &colors[k] : white, 3);
+        pixel[3] = 255;
+    }
+}
