@@ -1,5 +1,9 @@
 // Stand-in for the Mvx2 native runtime (libMvx2), which can't be had here: frames, graphs, graph nodes,
 // runners and mesh data, doing the work that the .NET binding asks for on the data that it is given.
+#include <dlfcn.h>
+#include <filesystem>
+#include <fstream>
+#include <map>
 #include "Mvx2.h"
 
 template <class T> static T* as(void* handle) { return dynamic_cast<T*>(static_cast<Obj*>(handle)); }
@@ -262,6 +266,208 @@ EXPORT void* Mvx2_BlockFPSGraphNode_Create(uint32_t bufferSize, float fps, int f
 
 EXPORT void Mvx2_BlockFPSGraphNode_SetFPS(void* h, float fps) { if (BlockFPSNode* n = as<BlockFPSNode>(h)) n->fps = fps; }
 
+EXPORT void Mvx2_BlockGraphNode_SetFullBehaviour(void* h, int fullBehaviour) { if (BlockNode* n = as<BlockNode>(h)) n->queue.setFullBehaviour(fullBehaviour); }
+EXPORT uint64_t Mvx2_BlockGraphNode_GetDroppedFramesCount(void* h) { BlockNode* n = as<BlockNode>(h); return n ? n->queue.droppedCount() : 0; }
+EXPORT void Mvx2_BlockGraphNode_ResetDroppedFramesCounter(void* h) { if (BlockNode* n = as<BlockNode>(h)) n->queue.resetDropped(); }
+
+// Keeps the frames that reach it until they are pulled; a pulled frame goes on through the rest of the graph.
+struct BlockManualNode : BlockNode {
+    using BlockNode::BlockNode;
+    Ref<Frame> process(Ref<Frame> f) override {
+        std::unique_lock<std::mutex> l(queue.m);
+        queue.push(l, f);
+        return Ref<Frame>();
+    }
+    void pull() {
+        Ref<Frame> f;
+        {
+            std::lock_guard<std::mutex> l(queue.m);
+            if (queue.q.empty()) return;
+            f = queue.pop();
+        }
+        if (graph) graph->pass(f, index + 1);
+    }
+};
+
+EXPORT void* Mvx2_BlockManualGraphNode_Create(uint32_t bufferSize, int fullBehaviour) { return new BlockManualNode(bufferSize, fullBehaviour); }
+EXPORT void Mvx2_BlockManualGraphNode_PullNextProcessedFrame(void* h) { if (BlockManualNode* n = as<BlockManualNode>(h)) n->pull(); }
+
+// Adds a BYTEARRAY layer with the node's purpose to each frame, once it has data.
+struct InjectDataNode : Node {
+    Guid purpose;
+    std::mutex m;
+    bool hasData = false;
+    std::vector<uint8_t> data;
+    Ref<Frame> process(Ref<Frame> f) override {
+        std::lock_guard<std::mutex> l(m);
+        if (!hasData) return f;
+        Ref<Frame> injected(new Frame(*f), false);
+        injected->layers.push_back({BYTEARRAY, purpose, data});
+        return injected;
+    }
+};
+
+static void* createInjectDataNode(const void* purpose) {
+    InjectDataNode* n = new InjectDataNode;
+    n->purpose = guidAt(purpose);
+    return n;
+}
+
+EXPORT void* Mvx2_InjectFileDataGraphNode_Create(const void* purpose) { return createInjectDataNode(purpose); }
+EXPORT void* Mvx2_InjectMemoryDataGraphNode_Create(const void* purpose) { return createInjectDataNode(purpose); }
+
+EXPORT void Mvx2_InjectFileDataGraphNode_SetFile(void* h, const char* path) {
+    InjectDataNode* n = as<InjectDataNode>(h);
+    if (!n) return;
+    std::ifstream in(str(path), std::ios::binary);
+    if (!in) mvxLog("can't read the file to inject: " + str(path));
+    std::lock_guard<std::mutex> l(n->m);
+    n->data.assign(std::istreambuf_iterator<char>(in), std::istreambuf_iterator<char>());
+    n->hasData = (bool)in;
+}
+
+// data: a little-endian 64-bit length, then the bytes
+EXPORT void Mvx2_InjectMemoryDataGraphNode_SetData(void* h, const uint8_t* data) {
+    InjectDataNode* n = as<InjectDataNode>(h);
+    if (!n || !data) return;
+    uint64_t length;
+    memcpy(&length, data, sizeof length);
+    std::lock_guard<std::mutex> l(n->m);
+    n->data.assign(data + sizeof length, data + sizeof length + length);
+    n->hasData = true;
+}
+
+// ### Filter parameters ###
+
+struct ParameterListener : Obj {
+    void (*func)(void* listener, void* node, const char* name, const char* value) = nullptr;
+};
+
+EXPORT void* Mvx2_ParameterValueChangedListenerInterop_Create() { return new ParameterListener; }
+EXPORT void Mvx2_ParameterValueChangedListenerInterop_Delete(void* h) { unref(as<ParameterListener>(h)); }
+EXPORT void Mvx2_ParameterValueChangedListenerInterop_SetParameterValueChangedListenerFunc(void* h, void (*func)(void*, void*, const char*, const char*)) {
+    if (ParameterListener* l = as<ParameterListener>(h)) l->func = func;
+}
+
+// A nil filter guid is no filter: its calls fail.
+struct FilterNode : Node {
+    Guid filter;
+    std::mutex m;
+    std::map<std::string, std::string> parameters;
+    std::multimap<std::string, Ref<ParameterListener>> listeners;
+};
+
+static FilterNode* filterOf(void* h) {
+    FilterNode* n = as<FilterNode>(h);
+    if (n && !n->filter.nil()) return n;
+    mvxLog("the graph node has no filter");
+    return nullptr;
+}
+
+EXPORT void* Mvx2_SingleFilterGraphNode_Create(const void* filterGuid, int singleFilterInstance, const char* filterName) {
+    FilterNode* n = new FilterNode;
+    n->filter = guidAt(filterGuid);
+    return n;
+}
+
+EXPORT int Mvx2_SingleFilterGraphNode_SetFilterParameterValue(void* h, const char* name, const char* value, int* success) {
+    FilterNode* n = filterOf(h);
+    if (!n) return 0;
+    std::vector<Ref<ParameterListener>> called;
+    {
+        std::lock_guard<std::mutex> l(n->m);
+        n->parameters[str(name)] = str(value);
+        auto range = n->listeners.equal_range(str(name));
+        for (auto i = range.first; i != range.second; ++i) called.push_back(i->second);
+    }
+    for (auto& listener : called)
+        if (listener->func) listener->func(listener.p, n, name, value);
+    *success = 1;
+    return 1;
+}
+
+EXPORT int Mvx2_SingleFilterGraphNode_TryGetFilterParameterValue(void* h, const char* name, const char** value, int* success) {
+    FilterNode* n = filterOf(h);
+    if (!n) return 0;
+    std::lock_guard<std::mutex> l(n->m);
+    auto i = n->parameters.find(str(name));
+    *success = i != n->parameters.end();
+    *value = *success ? i->second.c_str() : nullptr;
+    return 1;
+}
+
+EXPORT int Mvx2_SingleFilterGraphNode_RegisterParameterValueChangedListener(void* h, const char* name, void* listener, int* success) {
+    FilterNode* n = filterOf(h);
+    if (!n) return 0;
+    ParameterListener* l = as<ParameterListener>(listener);
+    *success = l != nullptr;
+    std::lock_guard<std::mutex> lock(n->m);
+    if (l) n->listeners.emplace(str(name), Ref<ParameterListener>(l));
+    return 1;
+}
+
+EXPORT void Mvx2_SingleFilterGraphNode_UnregisterParameterValueChangedListener(void* h, const char* name, void* listener) {
+    FilterNode* n = as<FilterNode>(h);
+    if (!n) return;
+    std::lock_guard<std::mutex> l(n->m);
+    auto range = n->listeners.equal_range(str(name));
+    for (auto i = range.first; i != range.second;) i = i->second.p == listener ? n->listeners.erase(i) : std::next(i);
+}
+
+EXPORT void Mvx2_SingleFilterGraphNode_UnregisterAllParameterValueChangedListeners(void* h) {
+    if (FilterNode* n = as<FilterNode>(h)) {
+        std::lock_guard<std::mutex> l(n->m);
+        n->listeners.clear();
+    }
+}
+
+// ### Renderer and input events ###
+
+// The stand-in draws nothing: a renderer node with a renderer guid takes its calls, one with a nil guid fails them.
+struct RendererNode : Node {
+    Guid renderer;
+};
+
+EXPORT void* Mvx2_RendererGraphNode_Create(const void* rendererGuid) {
+    RendererNode* n = new RendererNode;
+    n->renderer = guidAt(rendererGuid);
+    return n;
+}
+
+static bool isRenderer(void* h) { RendererNode* n = as<RendererNode>(h); return n && !n->renderer.nil(); }
+
+EXPORT int Mvx2_RendererGraphNode_Render(void* h, int32_t width, int32_t height, int reinit, int32_t fbo) { return isRenderer(h); }
+EXPORT int Mvx2_RendererGraphNode_DestroyRenderer(void* h) { return isRenderer(h); }
+
+enum { KEY_DOWN, KEY_UP, MOUSE_DOWN, MOUSE_UP, MOUSE_DOUBLE_CLICK, MOUSE_MOVE, MOUSE_WHEEL };
+
+struct InputEvent : Obj {
+    int type, key = 0, button = 0, x = 0, y = 0;
+    float delta = 0;
+};
+
+EXPORT int Mvx2_RendererGraphNode_HandleInputEvent(void* h, void* evt) { return isRenderer(h) && as<InputEvent>(evt); }
+EXPORT void Mvx2_InputEvent_Delete(void* h) { unref(as<InputEvent>(h)); }
+
+static InputEvent* inputEvent(int type, int key, int button, int x, int y, float delta) {
+    InputEvent* e = new InputEvent;
+    e->type = type;
+    e->key = key;
+    e->button = button;
+    e->x = x;
+    e->y = y;
+    e->delta = delta;
+    return e;
+}
+
+EXPORT void* Mvx2_KeyDownEvent_Create(int key) { return inputEvent(KEY_DOWN, key, 0, 0, 0, 0); }
+EXPORT void* Mvx2_KeyUpEvent_Create(int key) { return inputEvent(KEY_UP, key, 0, 0, 0, 0); }
+EXPORT void* Mvx2_MouseDownEvent_Create(int button, int x, int y) { return inputEvent(MOUSE_DOWN, 0, button, x, y, 0); }
+EXPORT void* Mvx2_MouseUpEvent_Create(int button, int x, int y) { return inputEvent(MOUSE_UP, 0, button, x, y, 0); }
+EXPORT void* Mvx2_MouseDoubleClickEvent_Create(int button, int x, int y) { return inputEvent(MOUSE_DOUBLE_CLICK, 0, button, x, y, 0); }
+EXPORT void* Mvx2_MouseMoveEvent_Create(int x, int y) { return inputEvent(MOUSE_MOVE, 0, 0, x, y, 0); }
+EXPORT void* Mvx2_MouseWheelEvent_Create(float delta, int x, int y) { return inputEvent(MOUSE_WHEEL, 0, 0, x, y, delta); }
+
 // ### Graph runners ###
 
 enum { FORWARD_ONCE, FORWARD_LOOP, BACKWARD_ONCE, BACKWARD_LOOP, PINGPONG, PINGPONG_INVERSE, REALTIME = 255 };
@@ -444,4 +650,46 @@ EXPORT int Mvx2_SourceInfo_ContainsDataLayer(void* h, const void* layer, const v
         for (auto& l : f->layers)
             if (l.kind == kind && (p.nil() || l.purpose == p)) return 1;
     return 0;
+}
+
+// ### Plugins ###
+
+EXPORT void Mvx2_PluginsLoader_LoadPlugin(const char* path) {
+    if (dlopen(str(path).c_str(), RTLD_NOW)) mvxLog("loaded plugin " + str(path));
+    else mvxLog("failed to load plugin " + str(path) + ": " + dlerror());
+}
+
+EXPORT void Mvx2_PluginsLoader_LoadPluginsInFolder(const char* folder, int checkCacheFile, int storeCacheFile, int checkSubfolders) {
+    namespace fs = std::filesystem;
+    std::error_code error;
+    for (auto& entry : fs::directory_iterator(str(folder), error)) {
+        if (entry.is_directory() && checkSubfolders)
+            Mvx2_PluginsLoader_LoadPluginsInFolder(entry.path().c_str(), checkCacheFile, storeCacheFile, checkSubfolders);
+        else if (entry.is_regular_file() && entry.path().extension() == ".so")
+            Mvx2_PluginsLoader_LoadPlugin(entry.path().c_str());
+    }
+    if (error) mvxLog("can't read the plugins folder " + str(folder));
+}
+
+// ### Utilities ###
+
+EXPORT void* Mvx2_Utils_GetMVXLoggerInstance() { return s_logger.load(); }
+EXPORT void Mvx2_Utils_SetMVXLoggerInstance(void* logger) { if (logger) s_logger = static_cast<Logger*>(logger); }
+EXPORT void Mvx2_Utils_ResetMVXLoggerInstance() { s_logger = &s_defaultLogger; }
+
+// The stand-in knows no guid aliases: one empty database.
+struct GuidAliasDatabase {};
+static GuidAliasDatabase s_guidAliasDatabase;
+
+EXPORT void* Mvx2_Utils_GetMVXGuidAliasDatabase() { return &s_guidAliasDatabase; }
+
+static const std::string& exePath() {
+    static const std::string path = std::filesystem::read_symlink("/proc/self/exe").string();
+    return path;
+}
+
+EXPORT const char* Mvx2_Utils_GetAppExeFilePath() { return exePath().c_str(); }
+EXPORT const char* Mvx2_Utils_GetAppExeDirectory() {
+    static const std::string directory = std::filesystem::path(exePath()).parent_path().string();
+    return directory.c_str();
 }

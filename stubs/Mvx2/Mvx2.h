@@ -18,6 +18,8 @@
 // Every handle handed to C# owns one reference; *_Delete releases it.
 struct Obj {
     std::atomic<int> refs{1};
+    Obj() {}
+    Obj(const Obj&) {}  // a copy is a new object with its own count
     virtual ~Obj() {}
 };
 inline void unref(Obj* o) { if (o && --o->refs == 0) delete o; }
@@ -124,5 +126,17 @@ struct FrameQueue {
         q.pop_front();
         cv.notify_all();
         return f;
+    }
+    void setFullBehaviour(int behaviour) {
+        std::lock_guard<std::mutex> l(m);
+        fullBehaviour = behaviour;
+    }
+    uint64_t droppedCount() {
+        std::lock_guard<std::mutex> l(m);
+        return dropped;
+    }
+    void resetDropped() {
+        std::lock_guard<std::mutex> l(m);
+        dropped = 0;
     }
 };

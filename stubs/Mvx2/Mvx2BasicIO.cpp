@@ -133,7 +133,7 @@ EXPORT void Mvx2BasicIO_Mvx2FileReaderGraphNode_SetFilePath(void* h, const char*
 struct FileWriterNode : Node {
     std::mutex m;
     std::string path;
-    bool recording;
+    bool recording = false;
     std::ofstream out;
     void write(const Frame& f, float fps) {
         if (!out.is_open()) {
@@ -170,6 +170,67 @@ EXPORT void Mvx2BasicIO_Mvx2FileWriterGraphNode_EnableRecording(void* h, int ena
 
 EXPORT void Mvx2BasicIO_Mvx2FileWriterGraphNode_SetFilePath(void* h, const char* path) {
     if (FileWriterNode* n = as<FileWriterNode>(h)) n->setPath(path);
+}
+
+// The same, through a queue of frames that its own thread writes.
+struct AsyncFileWriterNode : FileWriterNode {
+    FrameQueue queue;
+    float fps = 0;
+    bool stopping = false;
+    std::thread thread;
+    AsyncFileWriterNode(uint32_t bufferSize, int fullBehaviour) : queue(bufferSize, fullBehaviour), thread(&AsyncFileWriterNode::writeQueued, this) {}
+    Ref<Frame> process(Ref<Frame> f) override {
+        {
+            std::lock_guard<std::mutex> l(m);
+            if (!recording) return f;
+            fps = graph->source()->fps;
+        }
+        std::unique_lock<std::mutex> l(queue.m);
+        queue.push(l, f);
+        return f;
+    }
+    void writeQueued() {
+        std::unique_lock<std::mutex> l(queue.m);
+        while (true) {
+            queue.cv.wait(l, [&] { return stopping || !queue.q.empty(); });
+            if (queue.q.empty()) return;
+            Ref<Frame> f = queue.pop();
+            l.unlock();
+            {
+                std::lock_guard<std::mutex> w(m);
+                write(*f, fps);
+            }
+            l.lock();
+        }
+    }
+    ~AsyncFileWriterNode() {  // writes what is queued first
+        {
+            std::lock_guard<std::mutex> l(queue.m);
+            stopping = true;
+        }
+        queue.cv.notify_all();
+        thread.join();
+    }
+};
+
+EXPORT void* Mvx2BasicIO_Mvx2FileAsyncWriterGraphNode_Create(const char* path, int enableRecording, uint32_t bufferSize, int fullBehaviour) {
+    AsyncFileWriterNode* n = new AsyncFileWriterNode(bufferSize, fullBehaviour);
+    Mvx2BasicIO_Mvx2FileWriterGraphNode_SetFilePath(n, path);
+    Mvx2BasicIO_Mvx2FileWriterGraphNode_EnableRecording(n, enableRecording);
+    return n;
+}
+
+EXPORT void Mvx2BasicIO_Mvx2FileAsyncWriterGraphNode_EnableRecording(void* h, int enable) { Mvx2BasicIO_Mvx2FileWriterGraphNode_EnableRecording(h, enable); }
+EXPORT void Mvx2BasicIO_Mvx2FileAsyncWriterGraphNode_SetFilePath(void* h, const char* path) { Mvx2BasicIO_Mvx2FileWriterGraphNode_SetFilePath(h, path); }
+EXPORT void Mvx2BasicIO_Mvx2FileAsyncWriterGraphNode_SetFullBehaviour(void* h, int fullBehaviour) {
+    if (AsyncFileWriterNode* n = as<AsyncFileWriterNode>(h)) n->queue.setFullBehaviour(fullBehaviour);
+}
+EXPORT uint64_t Mvx2BasicIO_Mvx2FileAsyncWriterGraphNode_GetDroppedFramesCount(void* h) {
+    AsyncFileWriterNode* n = as<AsyncFileWriterNode>(h);
+    return n ? n->queue.droppedCount() : 0;
+}
+EXPORT void Mvx2BasicIO_Mvx2FileAsyncWriterGraphNode_ResetDroppedFramesCounter(void* h) {
+    if (AsyncFileWriterNode* n = as<AsyncFileWriterNode>(h)) n->queue.resetDropped();
 }
 
 // ### File info ###
