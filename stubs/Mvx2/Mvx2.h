@@ -102,7 +102,8 @@ struct Graph : Obj {
     ~Graph() { for (auto& n : nodes) n->graph = nullptr; }
 };
 
-// A bounded queue of frames: when full it drops and counts the incoming frame, or makes the caller wait.
+// A bounded queue of frames: when full it drops and counts the incoming frame, or makes the caller wait
+// until there is room or the queue is closed.
 struct FrameQueue {
     enum { DROP_FRAMES = 0, BLOCK_FRAMES = 1 };
     std::mutex m;
@@ -111,11 +112,13 @@ struct FrameQueue {
     uint32_t capacity;
     int fullBehaviour;
     uint64_t dropped = 0;
+    bool closed = false;
     FrameQueue(uint32_t capacity, int fullBehaviour) : capacity(capacity), fullBehaviour(fullBehaviour) {}
     bool push(std::unique_lock<std::mutex>& l, Ref<Frame> f) {
         if (q.size() >= capacity) {
             if (fullBehaviour == DROP_FRAMES) { dropped++; return false; }
-            cv.wait(l, [&] { return q.size() < capacity; });
+            cv.wait(l, [&] { return q.size() < capacity || closed; });
+            if (closed) return false;
         }
         q.push_back(f);
         cv.notify_all();
@@ -126,6 +129,11 @@ struct FrameQueue {
         q.pop_front();
         cv.notify_all();
         return f;
+    }
+    void close() {
+        std::lock_guard<std::mutex> l(m);
+        closed = true;
+        cv.notify_all();
     }
     void setFullBehaviour(int behaviour) {
         std::lock_guard<std::mutex> l(m);

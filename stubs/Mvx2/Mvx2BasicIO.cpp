@@ -1,5 +1,9 @@
 // Stand-in for the Mvx2BasicIO native runtime (libMvx2BasicIO), which can't be had here: MVX file reading,
 // writing and inspection in the stand-in's own plain-text MVX format.
+#include <netdb.h>
+#include <poll.h>
+#include <sys/socket.h>
+#include <unistd.h>
 #include <fstream>
 #include <sstream>
 #include "Mvx2.h"
@@ -176,7 +180,6 @@ EXPORT void Mvx2BasicIO_Mvx2FileWriterGraphNode_SetFilePath(void* h, const char*
 struct AsyncFileWriterNode : FileWriterNode {
     FrameQueue queue;
     float fps = 0;
-    bool stopping = false;
     std::thread thread;
     AsyncFileWriterNode(uint32_t bufferSize, int fullBehaviour) : queue(bufferSize, fullBehaviour), thread(&AsyncFileWriterNode::writeQueued, this) {}
     Ref<Frame> process(Ref<Frame> f) override {
@@ -192,7 +195,7 @@ struct AsyncFileWriterNode : FileWriterNode {
     void writeQueued() {
         std::unique_lock<std::mutex> l(queue.m);
         while (true) {
-            queue.cv.wait(l, [&] { return stopping || !queue.q.empty(); });
+            queue.cv.wait(l, [&] { return queue.closed || !queue.q.empty(); });
             if (queue.q.empty()) return;
             Ref<Frame> f = queue.pop();
             l.unlock();
@@ -204,11 +207,7 @@ struct AsyncFileWriterNode : FileWriterNode {
         }
     }
     ~AsyncFileWriterNode() {  // writes what is queued first
-        {
-            std::lock_guard<std::mutex> l(queue.m);
-            stopping = true;
-        }
-        queue.cv.notify_all();
+        queue.close();
         thread.join();
     }
 };
@@ -231,6 +230,251 @@ EXPORT uint64_t Mvx2BasicIO_Mvx2FileAsyncWriterGraphNode_GetDroppedFramesCount(v
 }
 EXPORT void Mvx2BasicIO_Mvx2FileAsyncWriterGraphNode_ResetDroppedFramesCounter(void* h) {
     if (AsyncFileWriterNode* n = as<AsyncFileWriterNode>(h)) n->queue.resetDropped();
+}
+
+// ### Network ###
+// Sockets are tcp://HOST:PORT. Each side sends its protocol version on the commands socket and closes on a
+// peer version in its comma-separated unsupported list; each frame goes over the data socket as an MVX file
+// of its own (header and frame), followed by a blank line.
+
+static const char* PROTOCOL_VERSION = "1";
+
+// A socket listening on an address or connected to it, or -1.
+static int openSocket(const std::string& address, bool listening) {
+    size_t colon = address.rfind(':');
+    if (address.compare(0, 6, "tcp://") || colon == std::string::npos || colon < 6) return -1;
+    addrinfo hints{}, *found;
+    hints.ai_family = AF_INET;
+    hints.ai_socktype = SOCK_STREAM;
+    if (getaddrinfo(address.substr(6, colon - 6).c_str(), address.substr(colon + 1).c_str(), &hints, &found)) return -1;
+    int fd = socket(found->ai_family, SOCK_STREAM, 0), one = 1;
+    setsockopt(fd, SOL_SOCKET, SO_REUSEADDR, &one, sizeof one);
+    bool ok = listening ? !bind(fd, found->ai_addr, found->ai_addrlen) && !listen(fd, 1) : !connect(fd, found->ai_addr, found->ai_addrlen);
+    freeaddrinfo(found);
+    if (ok) return fd;
+    close(fd);
+    return -1;
+}
+
+struct Connection {
+    std::atomic<int> fd{-1};
+    std::string buffer;
+    // false on a closed connection, an error or a timeout (ms, -1 none)
+    bool readLine(std::string& line, int timeout) {
+        size_t end;
+        while ((end = buffer.find('\n')) == std::string::npos) {
+            pollfd p{fd, POLLIN, 0};
+            char chunk[4096];
+            ssize_t n = poll(&p, 1, timeout) > 0 ? recv(fd, chunk, sizeof chunk, 0) : -1;
+            if (n <= 0) return false;
+            buffer.append(chunk, n);
+        }
+        line = buffer.substr(0, end);
+        buffer.erase(0, end + 1);
+        return true;
+    }
+    bool send(const std::string& text) {
+        for (size_t sent = 0; sent < text.size();) {
+            ssize_t n = ::send(fd, text.data() + sent, text.size() - sent, MSG_NOSIGNAL);
+            if (n <= 0) return false;
+            sent += n;
+        }
+        return true;
+    }
+    void wake() { if (fd >= 0) shutdown(fd, SHUT_RDWR); }
+    void close() {
+        if (fd >= 0) ::close(fd);
+        fd = -1;
+        buffer.clear();
+    }
+};
+
+// What the transmitter and the receiver share: their settings, their two connections and their thread.
+struct NetworkLink {
+    std::mutex m;
+    std::string unsupported, commandsAddress, dataAddress;
+    Connection commands, data;
+    std::thread thread;
+    void set(const char* unsupportedVersions, const char* commandsSocket, const char* dataSocket) {
+        std::lock_guard<std::mutex> l(m);
+        if (unsupportedVersions) unsupported = unsupportedVersions;
+        if (commandsSocket) commandsAddress = commandsSocket;
+        if (dataSocket) dataAddress = dataSocket;
+    }
+    // Sends this side's version and reads the peer's: false when it doesn't come or is unsupported.
+    bool handshake(int timeout) {
+        std::string peer, version;
+        if (!commands.send(std::string(PROTOCOL_VERSION) + "\n") || !commands.readLine(peer, timeout)) return false;
+        std::lock_guard<std::mutex> l(m);
+        std::istringstream list(unsupported);
+        while (std::getline(list, version, ','))
+            if (version.erase(0, version.find_first_not_of(' ')).erase(version.find_last_not_of(' ') + 1) == peer) {
+                mvxLog("unsupported protocol version of the peer: " + peer);
+                return false;
+            }
+        return true;
+    }
+    void stop(FrameQueue& queue, std::initializer_list<Connection*> others) {
+        queue.close();
+        for (Connection* c : others) c->wake();
+        commands.wake();
+        data.wake();
+        if (thread.joinable()) thread.join();
+        for (Connection* c : others) c->close();
+        commands.close();
+        data.close();
+        std::lock_guard<std::mutex> l(queue.m);
+        queue.q.clear();
+        queue.closed = false;
+    }
+};
+
+// Listens on both sockets and sends the frames that reach it to one receiver at a time.
+struct NetworkTransmitterNode : Node, NetworkLink {
+    FrameQueue queue;
+    Connection commandsListener, dataListener;
+    std::atomic<bool> transmitting, connected{false};
+    std::atomic<float> fps{0};
+    NetworkTransmitterNode(uint32_t sendBufferCapacity) : queue(sendBufferCapacity, FrameQueue::DROP_FRAMES) {}
+    Ref<Frame> process(Ref<Frame> f) override {
+        if (!transmitting) return f;
+        fps = graph->source()->fps;
+        std::unique_lock<std::mutex> l(queue.m);
+        if (connected) queue.push(l, f);
+        else queue.dropped++;
+        return f;
+    }
+    void start() {
+        std::lock_guard<std::mutex> l(m);
+        commandsListener.fd = openSocket(commandsAddress, true);
+        dataListener.fd = openSocket(dataAddress, true);
+        if (commandsListener.fd < 0 || dataListener.fd < 0) mvxLog("can't listen on " + commandsAddress + " and " + dataAddress);
+        else thread = std::thread(&NetworkTransmitterNode::serve, this);
+    }
+    void stop() { NetworkLink::stop(queue, {&commandsListener, &dataListener}); }
+    void serve() {
+        while (!queue.closed) {
+            commands.fd = accept(commandsListener.fd, nullptr, nullptr);
+            data.fd = accept(dataListener.fd, nullptr, nullptr);
+            if (commands.fd >= 0 && data.fd >= 0 && handshake(-1)) {
+                connected = true;
+                bool ok = true;
+                std::unique_lock<std::mutex> l(queue.m);
+                while (ok) {
+                    queue.cv.wait(l, [&] { return queue.closed || !queue.q.empty(); });
+                    if (queue.closed) break;
+                    Ref<Frame> f = queue.pop();
+                    l.unlock();
+                    std::ostringstream header;
+                    header << "MVX2 " << fps << '\n';
+                    ok = data.send(header.str() + frameText(*f) + "\n");
+                    l.lock();
+                }
+                connected = false;
+                queue.q.clear();
+            }
+            commands.close();
+            data.close();
+        }
+    }
+    ~NetworkTransmitterNode() { stop(); }
+};
+
+EXPORT void* Mvx2BasicIO_NetworkTransmitterGraphNode_Create(const char* unsupported, const char* commandsSocket, const char* dataSocket, uint32_t sendBufferCapacity, int enableTransmission) {
+    NetworkTransmitterNode* n = new NetworkTransmitterNode(sendBufferCapacity);
+    n->transmitting = enableTransmission;
+    n->set(unsupported, commandsSocket, dataSocket);
+    n->start();
+    return n;
+}
+
+EXPORT void Mvx2BasicIO_NetworkTransmitterGraphNode_SetUnsupportedReceiverProtocolVersions(void* h, const char* unsupported) {
+    if (NetworkTransmitterNode* n = as<NetworkTransmitterNode>(h)) n->set(unsupported, nullptr, nullptr);
+}
+
+EXPORT void Mvx2BasicIO_NetworkTransmitterGraphNode_SetSockets(void* h, const char* commandsSocket, const char* dataSocket) {
+    if (NetworkTransmitterNode* n = as<NetworkTransmitterNode>(h)) {
+        n->stop();
+        n->set(nullptr, commandsSocket, dataSocket);
+        n->start();
+    }
+}
+
+EXPORT void Mvx2BasicIO_NetworkTransmitterGraphNode_EnableTransmission(void* h, int enable) {
+    if (NetworkTransmitterNode* n = as<NetworkTransmitterNode>(h)) n->transmitting = enable;
+}
+
+EXPORT uint64_t Mvx2BasicIO_NetworkTransmitterGraphNode_GetDroppedAtomsCount(void* h) {
+    NetworkTransmitterNode* n = as<NetworkTransmitterNode>(h);
+    return n ? n->queue.droppedCount() : 0;
+}
+
+EXPORT void Mvx2BasicIO_NetworkTransmitterGraphNode_ResetDroppedAtomsCounter(void* h) {
+    if (NetworkTransmitterNode* n = as<NetworkTransmitterNode>(h)) n->queue.resetDropped();
+}
+
+// A source that connects to a transmitter and keeps the frames it receives until the runner takes them.
+struct NetworkReceiverNode : Source, NetworkLink {
+    FrameQueue queue;
+    int64_t timeout;
+    NetworkReceiverNode(uint32_t receiveBufferCapacity, int64_t timeout) : queue(receiveBufferCapacity, FrameQueue::BLOCK_FRAMES), timeout(timeout) {}
+    bool open() override { return true; }
+    uint32_t count() override { return UINT32_MAX; }  // a stream
+    Ref<Frame> get(uint32_t) override {
+        std::unique_lock<std::mutex> l(queue.m);
+        if (!queue.cv.wait_for(l, std::chrono::milliseconds(timeout), [&] { return !queue.q.empty(); })) return Ref<Frame>();
+        return queue.pop();
+    }
+    void start() { thread = std::thread(&NetworkReceiverNode::receive, this); }
+    void stop() { NetworkLink::stop(queue, {}); }
+    void receive() {
+        std::string commandsAt, dataAt, line, text;
+        {
+            std::lock_guard<std::mutex> l(m);
+            commandsAt = commandsAddress;
+            dataAt = dataAddress;
+        }
+        auto deadline = std::chrono::steady_clock::now() + std::chrono::milliseconds(timeout);
+        while ((commands.fd = openSocket(commandsAt, false)) < 0 && !queue.closed && std::chrono::steady_clock::now() < deadline)
+            std::this_thread::sleep_for(std::chrono::milliseconds(20));
+        if (commands.fd >= 0) data.fd = openSocket(dataAt, false);
+        if (data.fd < 0 || !handshake(timeout)) {
+            mvxLog("no transmitter connected at " + commandsAt + " and " + dataAt);
+            return;
+        }
+        while (data.readLine(line, -1)) {
+            if (!line.empty()) {
+                text += line + '\n';
+                continue;
+            }
+            std::istringstream in(text);
+            std::vector<Ref<Frame>> frames;
+            text.clear();
+            if (!parseMvx(in, frames, fps)) mvxLog("received an invalid frame");
+            std::unique_lock<std::mutex> l(queue.m);
+            for (auto& f : frames) queue.push(l, f);
+        }
+    }
+    ~NetworkReceiverNode() { stop(); }
+};
+
+EXPORT void* Mvx2BasicIO_NetworkReceiverGraphNode_Create(const char* unsupported, const char* commandsSocket, const char* dataSocket, uint32_t receiveBufferCapacity, int64_t responseReceiveTimeout) {
+    NetworkReceiverNode* n = new NetworkReceiverNode(receiveBufferCapacity, responseReceiveTimeout);
+    n->set(unsupported, commandsSocket, dataSocket);
+    n->start();
+    return n;
+}
+
+EXPORT void Mvx2BasicIO_NetworkReceiverGraphNode_SetUnsupportedTransmitterProtocolVersions(void* h, const char* unsupported) {
+    if (NetworkReceiverNode* n = as<NetworkReceiverNode>(h)) n->set(unsupported, nullptr, nullptr);
+}
+
+EXPORT void Mvx2BasicIO_NetworkReceiverGraphNode_SetSockets(void* h, const char* commandsSocket, const char* dataSocket) {
+    if (NetworkReceiverNode* n = as<NetworkReceiverNode>(h)) {
+        n->stop();
+        n->set(nullptr, commandsSocket, dataSocket);
+        n->start();
+    }
 }
 
 // ### File info ###
