@@ -79,15 +79,22 @@ public class FileJobsTests
     [Fact]
     public void WriterRecordsFramesThatReadBack()
     {
-        string output = Mvx.NewPath(), notRecorded = Mvx.NewPath();
+        string output = Mvx.NewPath(), second = Mvx.NewPath(), notRecorded = Mvx.NewPath();
         var writer = new Mvx2FileWriterGraphNode(Mvx.S(output));
         var off = new Mvx2FileWriterGraphNode(Mvx.S(notRecorded), false);
         var runner = new ManualSequentialGraphRunner(Mvx.Graph(Mvx.File(Mvx.ThreeFrames), new FrameAccessGraphNode(), writer, off));
         while (runner.ProcessNextFrame()) { }
 
         Assert.Equal(new float[] { 0, 1, 2 }, Mvx.ReadAll(output));
-        Assert.Equal(File.ReadAllText(Mvx.File(Mvx.ThreeFrames)).Replace("\n", ""), File.ReadAllText(output).Replace("\n", ""));
+        Assert.Equal(Mvx.ThreeFrames.Replace("\n", ""), File.ReadAllText(output).Replace("\n", ""));
         Assert.False(File.Exists(notRecorded));
+
+        // a new path starts a new file
+        writer.SetFilePath(Mvx.S(second));
+        runner.RestartWithPlaybackMode(RunnerPlaybackMode.RPM_BACKWARD_ONCE);
+        while (runner.ProcessNextFrame()) { }
+        Assert.Equal(new float[] { 2, 1, 0 }, Mvx.ReadAll(second));
+        Assert.Equal(new float[] { 0, 1, 2 }, Mvx.ReadAll(output));
     }
 
     [Fact]

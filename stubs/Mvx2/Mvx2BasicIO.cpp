@@ -510,7 +510,7 @@ INFO(HasColors, (int)i->has(VERTEX_COLORS))
 INFO(HasUVs, (int)i->has(VERTEX_UVS))
 INFO(HasIndices, (int)i->has(VERTEX_INDICES))
 INFO(HasAudio, (int)i->has(AUDIO))
-INFO(CanRenderThumbnail, (int)i->has(VERTEX_POSITIONS))
+INFO(CanRenderThumbnail, (int)(i->has(VERTEX_POSITIONS) && values<float>(*i->frames[0], VERTEX_POSITIONS).size() >= 3))
 
 EXPORT void* Mvx2BasicIO_Mvx2FileBasicDataInfo_GetFirstFrame(void* h) {
     FileInfo* i = as<FileInfo>(h);
@@ -521,7 +521,7 @@ EXPORT void* Mvx2BasicIO_Mvx2FileBasicDataInfo_GetFirstFrame(void* h) {
 // x and y scaled to the bounding box, y up.
 EXPORT void Mvx2BasicIO_Mvx2FileBasicDataInfo_RenderThumbnail(void* h, uint8_t* rgba, int32_t width, int32_t height) {
     FileInfo* i = as<FileInfo>(h);
-    if (!i || !i->has(VERTEX_POSITIONS) || !rgba || width <= 0 || height <= 0) return;
+    if (!Mvx2BasicIO_Mvx2FileBasicDataInfo_CanRenderThumbnail(h) || !rgba || width <= 0 || height <= 0) return;
     memset(rgba, 0, (size_t)width * height * 4);
     std::vector<float> v = values<float>(*i->frames[0], VERTEX_POSITIONS);
     std::vector<uint8_t> colors = values<uint8_t>(*i->frames[0], VERTEX_COLORS);

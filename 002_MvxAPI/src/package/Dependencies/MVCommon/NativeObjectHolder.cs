@@ -16,7 +16,7 @@ namespace MVCommon
 
     ~NativeObjectHolder()
     {
-      Dispose(false);
+      DestroyOnce();
     }
 
     protected IntPtr nativeObject { get; private set; }
@@ -25,11 +25,11 @@ namespace MVCommon
 
     public void Dispose()
     {
-      Dispose(true);
+      DestroyOnce();
       GC.SuppressFinalize(this);
     }
 
-    private void Dispose(bool disposing)
+    private void DestroyOnce()
     {
       if (m_disposed)
         return;
