@@ -6,8 +6,6 @@
 #include <map>
 #include "Mvx2.h"
 
-template <class T> static T* as(void* handle) { return dynamic_cast<T*>(static_cast<Obj*>(handle)); }
-
 // Lets calls through no faster than a rate (frames per second, 0 or less: no limit).
 struct Pacer {
     std::chrono::steady_clock::time_point last;

@@ -24,6 +24,9 @@ struct Obj {
 };
 inline void unref(Obj* o) { if (o && --o->refs == 0) delete o; }
 
+// The object behind a handle, or null for a null handle or one of another kind.
+template <class T> T* as(void* handle) { return dynamic_cast<T*>(static_cast<Obj*>(handle)); }
+
 template <class T> struct Ref {
     T* p = nullptr;
     Ref() {}

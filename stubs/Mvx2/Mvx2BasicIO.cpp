@@ -8,8 +8,6 @@
 #include <sstream>
 #include "Mvx2.h"
 
-template <class T> static T* as(void* handle) { return dynamic_cast<T*>(static_cast<Obj*>(handle)); }
-
 // ### The stand-in's MVX format ###
 // MVX2 <fps>
 // frame
@@ -329,6 +327,18 @@ struct NetworkLink {
     }
 };
 
+template <class N> static void setUnsupportedVersions(void* h, const char* unsupported) {
+    if (N* n = as<N>(h)) n->set(unsupported, nullptr, nullptr);
+}
+
+template <class N> static void setSockets(void* h, const char* commandsSocket, const char* dataSocket) {
+    if (N* n = as<N>(h)) {
+        n->stop();
+        n->set(nullptr, commandsSocket, dataSocket);
+        n->start();
+    }
+}
+
 // Listens on both sockets and sends the frames that reach it to one receiver at a time.
 struct NetworkTransmitterNode : Node, NetworkLink {
     FrameQueue queue;
@@ -389,15 +399,11 @@ EXPORT void* Mvx2BasicIO_NetworkTransmitterGraphNode_Create(const char* unsuppor
 }
 
 EXPORT void Mvx2BasicIO_NetworkTransmitterGraphNode_SetUnsupportedReceiverProtocolVersions(void* h, const char* unsupported) {
-    if (NetworkTransmitterNode* n = as<NetworkTransmitterNode>(h)) n->set(unsupported, nullptr, nullptr);
+    setUnsupportedVersions<NetworkTransmitterNode>(h, unsupported);
 }
 
 EXPORT void Mvx2BasicIO_NetworkTransmitterGraphNode_SetSockets(void* h, const char* commandsSocket, const char* dataSocket) {
-    if (NetworkTransmitterNode* n = as<NetworkTransmitterNode>(h)) {
-        n->stop();
-        n->set(nullptr, commandsSocket, dataSocket);
-        n->start();
-    }
+    setSockets<NetworkTransmitterNode>(h, commandsSocket, dataSocket);
 }
 
 EXPORT void Mvx2BasicIO_NetworkTransmitterGraphNode_EnableTransmission(void* h, int enable) {
@@ -466,15 +472,11 @@ EXPORT void* Mvx2BasicIO_NetworkReceiverGraphNode_Create(const char* unsupported
 }
 
 EXPORT void Mvx2BasicIO_NetworkReceiverGraphNode_SetUnsupportedTransmitterProtocolVersions(void* h, const char* unsupported) {
-    if (NetworkReceiverNode* n = as<NetworkReceiverNode>(h)) n->set(unsupported, nullptr, nullptr);
+    setUnsupportedVersions<NetworkReceiverNode>(h, unsupported);
 }
 
 EXPORT void Mvx2BasicIO_NetworkReceiverGraphNode_SetSockets(void* h, const char* commandsSocket, const char* dataSocket) {
-    if (NetworkReceiverNode* n = as<NetworkReceiverNode>(h)) {
-        n->stop();
-        n->set(nullptr, commandsSocket, dataSocket);
-        n->start();
-    }
+    setSockets<NetworkReceiverNode>(h, commandsSocket, dataSocket);
 }
 
 // ### File info ###
