@@ -80,13 +80,14 @@ public class FileJobsTests
     public void WriterRecordsFramesThatReadBack()
     {
         string output = Mvx.NewPath(), second = Mvx.NewPath(), notRecorded = Mvx.NewPath();
+        string text = Mvx.ThreeFrames.Replace("MVX2 100", "MVX2 23.9760246");  // an FPS that needs 9 digits
         var writer = new Mvx2FileWriterGraphNode(Mvx.S(output));
         var off = new Mvx2FileWriterGraphNode(Mvx.S(notRecorded), false);
-        var runner = new ManualSequentialGraphRunner(Mvx.Graph(Mvx.File(Mvx.ThreeFrames), new FrameAccessGraphNode(), writer, off));
+        var runner = new ManualSequentialGraphRunner(Mvx.Graph(Mvx.File(text), new FrameAccessGraphNode(), writer, off));
         while (runner.ProcessNextFrame()) { }
 
         Assert.Equal(new float[] { 0, 1, 2 }, Mvx.ReadAll(output));
-        Assert.Equal(Mvx.ThreeFrames.Replace("\n", ""), File.ReadAllText(output).Replace("\n", ""));
+        Assert.Equal(text.Replace("\n", ""), File.ReadAllText(output).Replace("\n", ""));
         Assert.False(File.Exists(notRecorded));
 
         // a new path starts a new file
@@ -166,6 +167,15 @@ public class FileJobsTests
         Assert.True(count > paused);
         Assert.True(runner.Stop());
         Assert.Equal(RunnerPlaybackState.RPS_Stopped, runner.GetPlaybackState());
+
+        // a Play that waits until stopped ends on a Stop from another thread
+        bool played = false;
+        var play = new Thread(() => played = runner.Play(RunnerPlaybackMode.RPM_FORWARD_LOOP, true));
+        play.Start();
+        Assert.True(SpinWait.SpinUntil(() => runner.GetPlaybackState() == RunnerPlaybackState.RPS_Playing, 3000));
+        var stop = new Thread(() => runner.Stop());
+        stop.Start();
+        Assert.True(stop.Join(3000) && play.Join(3000) && played);
     }
 
     [Fact]

@@ -20,7 +20,7 @@ public class NetworkTests
     public void FramesSentByOneGraphReachAnother()
     {
         MVCommon.String commands = FreeSocket(), data = FreeSocket();
-        string path = Mvx.File(Mvx.ThreeFrames);
+        string path = Mvx.File(Mvx.ThreeFrames.Replace("MVX2 100", "MVX2 23.9760246"));
         var transmitter = new NetworkTransmitterGraphNode(commands, data, 10);
         var sent = new RandomAccessGraphRunner(Mvx.Graph(path, new FrameAccessGraphNode(), transmitter));
         var access = new FrameAccessGraphNode();
@@ -38,7 +38,7 @@ public class NetworkTests
             Assert.Equal(Mvx.Vertices(file.ReadFrame(i)), Mvx.Vertices(frame));
             Assert.Equal(FrameMeshExtractor.GetMeshData(file.ReadFrame(i)).GetNumColors(), FrameMeshExtractor.GetMeshData(frame).GetNumColors());
         }
-        Assert.Equal(100f, received.GetSourceInfo().GetFPS());
+        Assert.Equal(23.9760246f, received.GetSourceInfo().GetFPS());
     }
 
     [Fact]

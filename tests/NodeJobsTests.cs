@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Mvx2API;
 using Mvx2API.Experimental;
 using Mvx2BasicIO;
@@ -24,6 +25,14 @@ public class NodeJobsTests
         Assert.Equal(1, Mvx.Number(access.GetRecentProcessedFrame()));
         block.ResetDroppedFramesCounter();
         Assert.Equal(0ul, block.GetDroppedFramesCount());
+
+        // a runner waiting for room in a full blocking node still stops
+        var auto = new AutoSequentialGraphRunner(Mvx.Graph(Mvx.File(Mvx.ThreeFrames), new FrameAccessGraphNode(), new BlockManualGraphNode(1, BlockGraphNode.FullBehaviour.FB_BLOCK_FRAMES)));
+        Assert.True(auto.Play(RunnerPlaybackMode.RPM_FORWARD_LOOP));
+        Thread.Sleep(100);
+        var stop = new Thread(() => auto.Stop());
+        stop.Start();
+        Assert.True(stop.Join(3000));
     }
 
     [Fact]

@@ -565,6 +565,16 @@ struct AutoRunner : Runner {
         }
         std::lock_guard<std::mutex> l(m);
         state = STOPPED;
+        cv.notify_all();
+    }
+    // Closing the block nodes' queues wakes the runner's thread when it waits for room in one.
+    void closeBlockNodes(bool closed) {
+        for (auto& n : graph->nodes)
+            if (BlockNode* b = dynamic_cast<BlockNode*>(n.p)) {
+                std::lock_guard<std::mutex> l(b->queue.m);
+                b->queue.closed = closed;
+                b->queue.cv.notify_all();
+            }
     }
     bool stop() {
         bool wasPlaying;
@@ -574,10 +584,12 @@ struct AutoRunner : Runner {
             stopping = true;
         }
         cv.notify_all();
+        closeBlockNodes(true);
         if (thread.joinable()) {
             if (thread.get_id() == std::this_thread::get_id()) thread.detach();
             else thread.join();
         }
+        closeBlockNodes(false);
         return wasPlaying;
     }
     bool setState(int from, int to) {
@@ -601,7 +613,10 @@ EXPORT int Mvx2_AutoSequentialGraphRunner_Play(void* h, int mode, int blockUntil
     r->stopping = false;
     r->state = PLAYING;
     r->thread = std::thread(&AutoRunner::play, r);
-    if (blockUntilStopped) r->thread.join();
+    if (blockUntilStopped) {  // until the end or a Stop from another thread, which joins the thread
+        std::unique_lock<std::mutex> l(r->m);
+        r->cv.wait(l, [&] { return r->state == STOPPED; });
+    }
     return 1;
 }
 

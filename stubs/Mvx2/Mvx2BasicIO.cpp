@@ -5,6 +5,7 @@
 #include <sys/socket.h>
 #include <unistd.h>
 #include <fstream>
+#include <iomanip>
 #include <sstream>
 #include "Mvx2.h"
 
@@ -140,7 +141,7 @@ struct FileWriterNode : Node {
     void write(const Frame& f, float fps) {
         if (!out.is_open()) {
             out.open(path, std::ios::trunc);
-            out << "MVX2 " << fps << '\n';
+            out << "MVX2 " << std::setprecision(9) << fps << '\n';
         }
         out << frameText(f) << std::flush;
     }
@@ -376,7 +377,7 @@ struct NetworkTransmitterNode : Node, NetworkLink {
                     Ref<Frame> f = queue.pop();
                     l.unlock();
                     std::ostringstream header;
-                    header << "MVX2 " << fps << '\n';
+                    header << "MVX2 " << std::setprecision(9) << fps << '\n';
                     ok = data.send(header.str() + frameText(*f) + "\n");
                     l.lock();
                 }
