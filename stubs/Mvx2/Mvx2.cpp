@@ -571,9 +571,8 @@ struct AutoRunner : Runner {
     void closeBlockNodes(bool closed) {
         for (auto& n : graph->nodes)
             if (BlockNode* b = dynamic_cast<BlockNode*>(n.p)) {
-                std::lock_guard<std::mutex> l(b->queue.m);
-                b->queue.closed = closed;
-                b->queue.cv.notify_all();
+                if (closed) b->queue.close();
+                else b->queue.reopen();
             }
     }
     bool stop() {

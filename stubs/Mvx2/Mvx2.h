@@ -138,6 +138,10 @@ struct FrameQueue {
         closed = true;
         cv.notify_all();
     }
+    void reopen() {
+        std::lock_guard<std::mutex> l(m);
+        closed = false;
+    }
     void setFullBehaviour(int behaviour) {
         std::lock_guard<std::mutex> l(m);
         fullBehaviour = behaviour;

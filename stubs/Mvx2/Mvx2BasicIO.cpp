@@ -5,7 +5,6 @@
 #include <sys/socket.h>
 #include <unistd.h>
 #include <fstream>
-#include <iomanip>
 #include <sstream>
 #include "Mvx2.h"
 
@@ -90,6 +89,12 @@ static bool readMvxFile(const std::string& path, std::vector<Ref<Frame>>& frames
     return false;
 }
 
+static std::string headerText(float fps) {
+    char text[48];
+    snprintf(text, sizeof text, "MVX2 %.9g\n", fps);
+    return text;
+}
+
 static std::string frameText(const Frame& f) {
     std::ostringstream out;
     out << "frame\n";
@@ -141,7 +146,7 @@ struct FileWriterNode : Node {
     void write(const Frame& f, float fps) {
         if (!out.is_open()) {
             out.open(path, std::ios::trunc);
-            out << "MVX2 " << std::setprecision(9) << fps << '\n';
+            out << headerText(fps);
         }
         out << frameText(f) << std::flush;
     }
@@ -376,9 +381,7 @@ struct NetworkTransmitterNode : Node, NetworkLink {
                     if (queue.closed) break;
                     Ref<Frame> f = queue.pop();
                     l.unlock();
-                    std::ostringstream header;
-                    header << "MVX2 " << std::setprecision(9) << fps << '\n';
-                    ok = data.send(header.str() + frameText(*f) + "\n");
+                    ok = data.send(headerText(fps) + frameText(*f) + "\n");
                     l.lock();
                 }
                 connected = false;
