@@ -1,4 +1,3 @@
-
 namespace Mvx2BasicIO
 {
     static class Constants
