@@ -18,7 +18,7 @@ static class Mvx
 
     public static string NewPath() => Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".mvx");
 
-    public static MVCommon.String S(string text) => new MVCommon.String(text);
+    public static MVCommon.String String(string text) => new MVCommon.String(text);
 
     public static float[] Vertices(Frame frame)
     {
@@ -32,7 +32,7 @@ static class Mvx
 
     public static float[] ReadAll(string path)
     {
-        var reader = new Mvx2FileSyncReader(S(path), RunnerPlaybackMode.RPM_FORWARD_ONCE);
+        var reader = new Mvx2FileSyncReader(String(path), RunnerPlaybackMode.RPM_FORWARD_ONCE);
         var numbers = new System.Collections.Generic.List<float>();
         for (Frame frame; (frame = reader.ReadNextFrame()) != null;)
             numbers.Add(Number(frame));
@@ -42,7 +42,7 @@ static class Mvx
     // A graph of a file reader, the given nodes, and a frame access node last.
     public static Graph Graph(string path, FrameAccessGraphNode access, params GraphNode[] nodes)
     {
-        var builder = new ManualGraphBuilder() + new Mvx2FileReaderGraphNode(S(path));
+        var builder = new ManualGraphBuilder() + new Mvx2FileReaderGraphNode(String(path));
         foreach (var node in nodes)
             builder += node;
         return (builder + access).CompileGraphAndReset();

@@ -13,7 +13,7 @@ public class NetworkTests
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        return Mvx.S($"tcp://127.0.0.1:{port}");
+        return Mvx.String($"tcp://127.0.0.1:{port}");
     }
 
     [Fact]
@@ -30,7 +30,7 @@ public class NetworkTests
         Assert.True(SpinWait.SpinUntil(() => { transmitter.ResetDroppedAtomsCounter(); sent.ProcessFrame(0); return transmitter.GetDroppedAtomsCount() == 0; }, 3000));
         Assert.True(sent.ProcessFrame(1) && sent.ProcessFrame(2));
 
-        var file = new Mvx2FileRandomAccessReader(Mvx.S(path));
+        var file = new Mvx2FileRandomAccessReader(Mvx.String(path));
         for (uint i = 0; i < 3; i++)
         {
             Assert.True(received.ProcessNextFrame());
@@ -47,7 +47,7 @@ public class NetworkTests
         MVCommon.String commands = FreeSocket(), data = FreeSocket();
         var transmitter = new NetworkTransmitterGraphNode(commands, data, 10);
         var sent = new RandomAccessGraphRunner(Mvx.Graph(Mvx.File(Mvx.ThreeFrames), new FrameAccessGraphNode(), transmitter));
-        var received = new ManualSequentialGraphRunner((new ManualGraphBuilder() + new NetworkReceiverGraphNode(Mvx.S("3, 1"), commands, data, 5, 300) + new FrameAccessGraphNode()).CompileGraphAndReset());
+        var received = new ManualSequentialGraphRunner((new ManualGraphBuilder() + new NetworkReceiverGraphNode(Mvx.String("3, 1"), commands, data, 5, 300) + new FrameAccessGraphNode()).CompileGraphAndReset());
 
         for (int i = 0; i < 10; i++, Thread.Sleep(20))
             sent.ProcessFrame(0);

@@ -34,11 +34,11 @@ public class UtilsTests
         Directory.CreateDirectory(Path.Combine(folder, "sub"));
         File.WriteAllText(Path.Combine(folder, "sub", "bad.so"), "not a library");
 
-        string log = NativeStderr(() => PluginsLoader.LoadPluginsInFolder(Mvx.S(folder), false, false, false));
+        string log = NativeStderr(() => PluginsLoader.LoadPluginsInFolder(Mvx.String(folder), false, false, false));
         Assert.Contains("loaded plugin " + Path.Combine(folder, "good.so"), log);
         Assert.DoesNotContain("bad.so", log);
 
-        log = NativeStderr(() => PluginsLoader.LoadPluginsInFolder(Mvx.S(folder)));
+        log = NativeStderr(() => PluginsLoader.LoadPluginsInFolder(Mvx.String(folder)));
         Assert.Contains("failed to load plugin " + Path.Combine(folder, "sub", "bad.so"), log);
     }
 
@@ -50,7 +50,7 @@ public class UtilsTests
         Assert.Equal(logger.nativeLoggerObject, Utils.MVXLoggerInstance.nativeLoggerObject);
         Utils.MVXLoggerInstance = null;
         Assert.Equal(logger.nativeLoggerObject, Utils.MVXLoggerInstance.nativeLoggerObject);
-        Assert.Contains("failed to load plugin /no/such.so", NativeStderr(() => PluginsLoader.LoadPlugin(Mvx.S("/no/such.so"))));
+        Assert.Contains("failed to load plugin /no/such.so", NativeStderr(() => PluginsLoader.LoadPlugin(Mvx.String("/no/such.so"))));
         Assert.Same(Utils.MVXGuidAliasDatabase, Utils.MVXGuidAliasDatabase);
     }
 

@@ -7,7 +7,7 @@ using Mvx2API.Experimental;
 using Mvx2BasicIO;
 using Xunit;
 
-public class NodeJobsTests
+public class NodeTests
 {
     [Fact]
     public void ManualBlockNodeDropsPastItsBufferAndPassesOldestOnPull()
@@ -50,7 +50,7 @@ public class NodeJobsTests
     public void AsyncWriterRecordsFramesThatReadBack()
     {
         string output = Mvx.NewPath();
-        var writer = new Mvx2FileAsyncWriterGraphNode(Mvx.S(output), true, 3, Mvx2FileAsyncWriterGraphNode.FullBehaviour.FB_BLOCK_FRAMES);
+        var writer = new Mvx2FileAsyncWriterGraphNode(Mvx.String(output), true, 3, Mvx2FileAsyncWriterGraphNode.FullBehaviour.FB_BLOCK_FRAMES);
         var graph = Mvx.Graph(Mvx.File(Mvx.ThreeFrames), new FrameAccessGraphNode(), writer);
         var runner = new ManualSequentialGraphRunner(graph);
         while (runner.ProcessNextFrame()) { }
@@ -70,10 +70,10 @@ public class NodeJobsTests
         var filePurpose = MVCommon.Guid.FromHexString("11111111-2222-3333-4444-555555555555");
         var memoryPurpose = MVCommon.Guid.FromHexString("aaaaaaaabbbbccccddddeeeeeeeeeeee");
         var fileData = new InjectFileDataGraphNode(filePurpose);
-        fileData.SetFile(Mvx.S(dataFile));
+        fileData.SetFile(Mvx.String(dataFile));
         var memoryData = new InjectMemoryDataGraphNode(memoryPurpose);
         memoryData.SetData(new MVCommon.ByteArray(new byte[] { 1, 2, 3 }));
-        var runner = new ManualSequentialGraphRunner(Mvx.Graph(Mvx.File(Mvx.ThreeFrames), new FrameAccessGraphNode(), fileData, memoryData, new Mvx2FileWriterGraphNode(Mvx.S(output))));
+        var runner = new ManualSequentialGraphRunner(Mvx.Graph(Mvx.File(Mvx.ThreeFrames), new FrameAccessGraphNode(), fileData, memoryData, new Mvx2FileWriterGraphNode(Mvx.String(output))));
         while (runner.ProcessNextFrame()) { }
 
         SourceInfo info = new RandomAccessGraphRunner(Mvx.Graph(output, new FrameAccessGraphNode())).GetSourceInfo();
@@ -89,22 +89,22 @@ public class NodeJobsTests
         var filter = new SingleFilterGraphNode(MVCommon.Guid.FromHexString("0123456789abcdef0123456789abcdef"));
         var calls = new List<string>();
         var listener = new DelegatedParameterValueChangedListener((node, name, value) => calls.Add($"{node == filter} {name} {value}"));
-        Assert.False(filter.TryGetFilterParameterValue(Mvx.S("scale"), out _));
-        Assert.True(filter.RegisterParameterValueChangedListener(Mvx.S("scale"), listener));
+        Assert.False(filter.TryGetFilterParameterValue(Mvx.String("scale"), out _));
+        Assert.True(filter.RegisterParameterValueChangedListener(Mvx.String("scale"), listener));
 
-        Assert.True(filter.SetFilterParameterValue(Mvx.S("scale"), Mvx.S("2.5")));
-        Assert.True(filter.SetFilterParameterValue(Mvx.S("other"), Mvx.S("1")));
-        Assert.True(filter.TryGetFilterParameterValue(Mvx.S("scale"), out MVCommon.String value));
+        Assert.True(filter.SetFilterParameterValue(Mvx.String("scale"), Mvx.String("2.5")));
+        Assert.True(filter.SetFilterParameterValue(Mvx.String("other"), Mvx.String("1")));
+        Assert.True(filter.TryGetFilterParameterValue(Mvx.String("scale"), out MVCommon.String value));
         Assert.Equal("2.5", value.ToString());
         Assert.Equal(new[] { "True scale 2.5" }, calls);
 
-        filter.UnregisterParameterValueChangedListener(Mvx.S("scale"), listener);
-        filter.SetFilterParameterValue(Mvx.S("scale"), Mvx.S("3"));
+        filter.UnregisterParameterValueChangedListener(Mvx.String("scale"), listener);
+        filter.SetFilterParameterValue(Mvx.String("scale"), Mvx.String("3"));
         Assert.Single(calls);
 
         var noFilter = new SingleFilterGraphNode(MVCommon.Guid.Nil());
-        Assert.Throws<InvalidOperationException>(() => noFilter.SetFilterParameterValue(Mvx.S("scale"), Mvx.S("1")));
-        Assert.Throws<InvalidOperationException>(() => noFilter.TryGetFilterParameterValue(Mvx.S("scale"), out _));
+        Assert.Throws<InvalidOperationException>(() => noFilter.SetFilterParameterValue(Mvx.String("scale"), Mvx.String("1")));
+        Assert.Throws<InvalidOperationException>(() => noFilter.TryGetFilterParameterValue(Mvx.String("scale"), out _));
     }
 
     [Fact]

@@ -6,7 +6,7 @@ using Mvx2API;
 using Mvx2BasicIO;
 using Xunit;
 
-public class FileJobsTests
+public class FileTests
 {
     [Fact]
     public void SyncReaderReadsInPlaybackOrderAndEnds()
@@ -14,7 +14,7 @@ public class FileJobsTests
         string path = Mvx.File(Mvx.ThreeFrames);
         Assert.Equal(new float[] { 0, 1, 2 }, Mvx.ReadAll(path));
 
-        var backward = new Mvx2FileSyncReader(Mvx.S(path), RunnerPlaybackMode.RPM_BACKWARD_ONCE);
+        var backward = new Mvx2FileSyncReader(Mvx.String(path), RunnerPlaybackMode.RPM_BACKWARD_ONCE);
         Assert.Equal(2, Mvx.Number(backward.ReadNextFrame()));
         Assert.Equal(1, Mvx.Number(backward.ReadNextFrame()));
         Assert.Equal(0, Mvx.Number(backward.ReadNextFrame()));
@@ -24,7 +24,7 @@ public class FileJobsTests
     [Fact]
     public void RandomAccessReaderReadsAnyFrameAndNoneOutOfRange()
     {
-        var reader = new Mvx2FileRandomAccessReader(Mvx.S(Mvx.File(Mvx.ThreeFrames)));
+        var reader = new Mvx2FileRandomAccessReader(Mvx.String(Mvx.File(Mvx.ThreeFrames)));
         Assert.Equal(2, Mvx.Number(reader.ReadFrame(2)));
         Assert.Equal(0, Mvx.Number(reader.ReadFrame(0)));
         Assert.Null(reader.ReadFrame(3));
@@ -35,18 +35,18 @@ public class FileJobsTests
     {
         var numbers = new List<float>();
         var listener = new DelegatedFrameListener(frame => numbers.Add(Mvx.Number(frame)));
-        var reader = new Mvx2FileAsyncReader(Mvx.S(Mvx.File(Mvx.ThreeFrames)), listener);
+        var reader = new Mvx2FileAsyncReader(Mvx.String(Mvx.File(Mvx.ThreeFrames)), listener);
         Assert.True(reader.Play(RunnerPlaybackMode.RPM_FORWARD_ONCE, true));
         Assert.Equal(new float[] { 0, 1, 2 }, numbers);
 
-        var missing = new Mvx2FileAsyncReader(Mvx.S(Mvx.NewPath()), listener);
+        var missing = new Mvx2FileAsyncReader(Mvx.String(Mvx.NewPath()), listener);
         Assert.False(missing.Play(RunnerPlaybackMode.RPM_FORWARD_ONCE, true));
     }
 
     [Fact]
     public void FileInfoDescribesFileAndRendersThumbnail()
     {
-        var info = new Mvx2FileBasicDataInfo(Mvx.S(Mvx.File(Mvx.ThreeFrames)));
+        var info = new Mvx2FileBasicDataInfo(Mvx.String(Mvx.File(Mvx.ThreeFrames)));
         Assert.True(info.IsValid());
         Assert.False(info.IsSingleFrame());
         Assert.Equal(3u, info.GetNumFrames());
@@ -70,7 +70,7 @@ public class FileJobsTests
     {
         foreach (string text in new[] { "MVX2 30\nVERTEX_POSITIONS 1 2 3\n", "MVX2 30\nframe\nVERTEX_COLORS 256\n", "MVX2 30\nframe\nNO_SUCH 1\n" })
         {
-            var info = new Mvx2FileBasicDataInfo(Mvx.S(Mvx.File(text)));
+            var info = new Mvx2FileBasicDataInfo(Mvx.String(Mvx.File(text)));
             Assert.False(info.IsValid());
             Assert.Null(info.GetFirstFrame());
         }
@@ -81,8 +81,8 @@ public class FileJobsTests
     {
         string output = Mvx.NewPath(), second = Mvx.NewPath(), notRecorded = Mvx.NewPath();
         string text = Mvx.ThreeFrames.Replace("MVX2 100", "MVX2 23.9760246");  // an FPS that needs 9 digits
-        var writer = new Mvx2FileWriterGraphNode(Mvx.S(output));
-        var off = new Mvx2FileWriterGraphNode(Mvx.S(notRecorded), false);
+        var writer = new Mvx2FileWriterGraphNode(Mvx.String(output));
+        var off = new Mvx2FileWriterGraphNode(Mvx.String(notRecorded), false);
         var runner = new ManualSequentialGraphRunner(Mvx.Graph(Mvx.File(text), new FrameAccessGraphNode(), writer, off));
         while (runner.ProcessNextFrame()) { }
 
@@ -91,7 +91,7 @@ public class FileJobsTests
         Assert.False(File.Exists(notRecorded));
 
         // a new path starts a new file
-        writer.SetFilePath(Mvx.S(second));
+        writer.SetFilePath(Mvx.String(second));
         runner.RestartWithPlaybackMode(RunnerPlaybackMode.RPM_BACKWARD_ONCE);
         while (runner.ProcessNextFrame()) { }
         Assert.Equal(new float[] { 2, 1, 0 }, Mvx.ReadAll(second));
@@ -101,7 +101,7 @@ public class FileJobsTests
     [Fact]
     public void MeshDataCopiesLayersAndBoundingBox()
     {
-        MeshData mesh = FrameMeshExtractor.GetMeshData(new Mvx2FileRandomAccessReader(Mvx.S(Mvx.File(Mvx.ThreeFrames))).ReadFrame(0));
+        MeshData mesh = FrameMeshExtractor.GetMeshData(new Mvx2FileRandomAccessReader(Mvx.String(Mvx.File(Mvx.ThreeFrames))).ReadFrame(0));
         Assert.Equal(2u, mesh.GetNumVertices());
         var vertices = new Vec3[2];
         Assert.True(mesh.CopyVerticesVec3(vertices));
@@ -193,7 +193,7 @@ public class FileJobsTests
     public void AppendingNodeAlreadyInGraphThrows()
     {
         var node = new FrameAccessGraphNode();
-        var builder = new ManualGraphBuilder() + new Mvx2FileReaderGraphNode(Mvx.S(Mvx.File(Mvx.ThreeFrames))) + node;
+        var builder = new ManualGraphBuilder() + new Mvx2FileReaderGraphNode(Mvx.String(Mvx.File(Mvx.ThreeFrames))) + node;
         Assert.Throws<InvalidOperationException>(() => builder.AppendGraphNode(node));
         Assert.NotNull(builder.CompileGraphAndReset());
         Assert.Throws<InvalidOperationException>(() => new ManualGraphBuilder().AppendGraphNode(node));
